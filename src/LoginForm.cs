@@ -124,7 +124,7 @@ internal sealed class LoginForm : Form
         #region "Populate Combo"
 
         // prevent mouse wheel from selecting combo items
-        cbServere.MouseWheel += (sender,e) => ((HandledMouseEventArgs)e).Handled = true;
+        cbServere.MouseWheel += (sender,e) => { if (e is HandledMouseEventArgs h) h.Handled = true; };
 
         #endregion
         if (fromApp)
