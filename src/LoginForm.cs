@@ -135,7 +135,7 @@ internal sealed class LoginForm : Form
             }
             using (Stream imgStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Nexus.images.nexus-logo.png"))
             {
-                pbLogo.Image = Image.FromStream(imgStream);
+                pbLogo.Image = new Bitmap(Image.FromStream(imgStream));
             }
             pbLogo.SizeMode = PictureBoxSizeMode.AutoSize;
             pbLogo.Top -= 7;
@@ -153,7 +153,7 @@ internal sealed class LoginForm : Form
         cbServere.DataSource = _listaServere;
 
         string serverSalvat = GetServerSalvat();
-        if (serverSalvat != string.Empty)
+        if (serverSalvat != string.Empty && _listaServere.Any(s => s.Adresa == serverSalvat))
         {
             cbServere.SelectedValue = serverSalvat;
         }
@@ -168,7 +168,7 @@ internal sealed class LoginForm : Form
         if (utilizator != string.Empty)
         {
             txtUtilizator.Text = utilizator;
-            txtParola.Focus();
+            this.ActiveControl = txtParola;
         }
 
         //se realizeaza topologia ferestrei
@@ -364,7 +364,7 @@ internal sealed class LoginForm : Form
             }
 
             // sysadmin is refused unless the process was started with "--ember".
-            if (txtUtilizator.Text.ToLower() == "sysadmin" && !Environment.GetCommandLineArgs().Contains("--ember"))
+            if (GetUserName().ToLower() == "sysadmin" && !Environment.GetCommandLineArgs().Contains("--ember"))
             {
                 string text = $"Utilizatorul nu poate fi folosit pentru autentificarea la server: '{GetUserName()}'!";
                 MessageBox.Show(text, ClientContext.version);

@@ -83,6 +83,11 @@ namespace Nexus.Tests
                 Assert.Equal("SRVI!Firma", Control<ComboBox>(form, "cbServere").SelectedValue);
                 Assert.Equal("ion", form.GetUserName());
             }
+            // A saved server that the config no longer lists leaves the first entry selected.
+            using (var form = new LoginForm(true, Cfg("[live]\nSRVA;Alfa\n[sectiune]\nSRVX!Gone\n")))
+            {
+                Assert.Equal("SRVA", Control<ComboBox>(form, "cbServere").SelectedValue);
+            }
         }
 
         [Fact]
@@ -118,6 +123,7 @@ namespace Nexus.Tests
                 Assert.Equal("Introduceti utilizatorul!", Logare(form, null, " ", "x"));
                 Assert.Equal("Introduceti parola!", Logare(form, null, "ion", ""));
                 Assert.Equal("Utilizatorul nu poate fi folosit pentru autentificarea la server: 'SysAdmin'!", Logare(form, null, "SysAdmin", "x"));
+                Assert.Equal("Utilizatorul nu poate fi folosit pentru autentificarea la server: 'sysadmin'!", Logare(form, null, " sysadmin ", "x"));
                 Assert.Equal(DialogResult.None, form.DialogResult);
             }
         }
