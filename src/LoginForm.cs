@@ -93,7 +93,7 @@ internal sealed class LoginForm : Form
     /// <summary>
     /// verifica daca serverul selectat este de tip intreprinderi extindere
     /// </summary>
-    public bool HasSelectedServerKindTwo()
+    public bool HasSelectedIntreprinderiServer()
     {
         // Returns false when nothing is selected.
         return cbServere.SelectedItem != null && (cbServere.SelectedItem as Server).TipServer == ServerKind.IntreprinderiExtindere;

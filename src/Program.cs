@@ -13,7 +13,7 @@ namespace Nexus
             {
                 if (login.ShowDialog() == DialogResult.OK)
                 {
-                    Console.WriteLine($"confirmat={login.GetConfirmedAddress()} selectat={login.GetChosenAddress()} utilizator={login.GetUserName()} intreprinderi={login.HasSelectedServerKindTwo()} tara={login.GetCountryCode()}");
+                    Console.WriteLine($"confirmat={login.GetConfirmedAddress()} selectat={login.GetChosenAddress()} utilizator={login.GetUserName()} intreprinderi={login.HasSelectedIntreprinderiServer()} tara={login.GetCountryCode()}");
                 }
             }
         }

@@ -169,7 +169,7 @@ namespace Nexus.Tests
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Equal(firma, form.GetConfirmedAddress());
                 Assert.Equal(viu, form.GetChosenAddress());
-                Assert.True(form.HasSelectedServerKindTwo());
+                Assert.True(form.HasSelectedIntreprinderiServer());
             }
         }
 
