@@ -174,7 +174,7 @@ internal sealed class LoginForm : Form
         //se realizeaza topologia ferestrei
         this.AcceptButton = btnOk;
         this.CancelButton = btnCancel;
-        SetCountryCode(GetComputerName());
+        SetCountryCode(ReadCountryCode());
         // Any other value, compared trimmed and upper-cased, switches to the alternate labels.
         if (GetCountryCode() != "ROROMANIA")
         {
@@ -611,12 +611,12 @@ internal sealed class LoginForm : Form
     /// citeste codul tarii din fisierul WIN.FIL
     /// </summary>
     /// <returns></returns>
-    private string GetComputerName()
+    private string ReadCountryCode()
     {
-        String windDir = Path.Combine(Application.StartupPath, "WIN.FIL");
+        String winFilPath = Path.Combine(Application.StartupPath, "WIN.FIL");
         StringBuilder sb = new StringBuilder(255);
         // If WIN.FIL or the key is missing, "ROROMANIA" is returned and the default labels stay.
-        GetPrivateProfileString("justice", "filepath", "ROROMANIA", sb, 255, windDir);
+        GetPrivateProfileString("justice", "filepath", "ROROMANIA", sb, 255, winFilPath);
         return sb.ToString().Trim().ToUpper();
     }
     #endregion
