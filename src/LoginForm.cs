@@ -616,7 +616,7 @@ internal sealed class LoginForm : Form
         String winFilPath = Path.Combine(Application.StartupPath, "WIN.FIL");
         StringBuilder sb = new StringBuilder(255);
         // If WIN.FIL or the key is missing, "ROROMANIA" is returned and the default labels stay.
-        GetPrivateProfileString("justice", "filepath", "ROROMANIA", sb, 255, winFilPath);
+        GetPrivateProfileString("justice", "filepath", "ROROMANIA", sb, sb.Capacity, winFilPath);
         return sb.ToString().Trim().ToUpper();
     }
     #endregion
