@@ -164,7 +164,7 @@ internal sealed class LoginForm : Form
         }
 
         //se preia utilizatorul
-        string utilizator = GetUTL();
+        string utilizator = GetUtilizatorSalvat();
         if (utilizator != string.Empty)
         {
             txtUtilizator.Text = utilizator;
@@ -528,9 +528,9 @@ internal sealed class LoginForm : Form
             // This saves the server picked in the combo, not a Live fallback that actually
             // answered.
             SetServerSalvat(selectedServer.Adresa);
-            // This saves the user text as typed, untrimmed. GetUTL returns the first line of the
-            // section, after any '='.
-            SetUTL(txtUtilizator.Text);
+            // This saves the user text as typed, untrimmed. GetUtilizatorSalvat returns the first
+            // line of the section, after any '='.
+            SetUtilizatorSalvat(txtUtilizator.Text);
             this.DialogResult = DialogResult.OK;
         }
         catch (Exception) { throw; }
@@ -566,7 +566,7 @@ internal sealed class LoginForm : Form
     /// ultimul utilizator folosit
     /// </summary>
     /// <returns></returns>
-    private string GetUTL()
+    private string GetUtilizatorSalvat()
     {
         string result = string.Empty;
         string[] toFind = StrReadSection(_fisierCfg, "version");
@@ -601,7 +601,7 @@ internal sealed class LoginForm : Form
     /// salveaza utilizatorul folosit
     /// </summary>
     /// <param name="utilizator"></param>
-    private void SetUTL(string utilizator)
+    private void SetUtilizatorSalvat(string utilizator)
     {
         WritePrivateProfileString("version", null, null, _fisierCfg);
         WritePrivateProfileSection("version", utilizator, _fisierCfg);
