@@ -197,7 +197,7 @@ internal sealed class LoginForm : Form
     {
         // A missing Live section falls back to SRVLOCAL, so the list is never empty. The result is
         // sorted by Denumire, so the combo order follows names, not server kind.
-        List<Server> _lsite = new List<Server>();
+        List<Server> lista = new List<Server>();
         try
         {
             #region //adrese live
@@ -207,7 +207,7 @@ internal sealed class LoginForm : Form
 
                 if (adresaS != string.Empty)
                 {
-                    _lsite.Add(new Server
+                    lista.Add(new Server
                     {
                         Adresa = adresaS,
                         Denumire = numeS,
@@ -217,9 +217,9 @@ internal sealed class LoginForm : Form
             }
 
             // in cazul in care nu exista nicio adresa in sectiunea "live" se considera implicit serverul de productie
-            if (_lsite.Count == 0)
+            if (lista.Count == 0)
             {
-                _lsite.Add(new Server
+                lista.Add(new Server
                 {
                     Adresa = "SRVLOCAL",
                     Denumire = "Serverul de productie",
@@ -234,7 +234,7 @@ internal sealed class LoginForm : Form
 
                 if (adresaS != string.Empty)
                 {
-                    _lsite.Add(new Server
+                    lista.Add(new Server
                     {
                         Adresa = adresaS,
                         Denumire = numeS,
@@ -251,7 +251,7 @@ internal sealed class LoginForm : Form
 
                 if (adresaS != string.Empty)
                 {
-                    _lsite.Add(new Server
+                    lista.Add(new Server
                     {
                         Adresa = adresaS,
                         Denumire = numeS,
@@ -264,7 +264,7 @@ internal sealed class LoginForm : Form
         catch (Exception) { throw; }
 
         // sortare dupa denumire
-        return _lsite.OrderBy(s => s.Denumire).ToList();
+        return lista.OrderBy(s => s.Denumire).ToList();
     }
     /// <summary>
     /// parse the option
