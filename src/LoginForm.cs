@@ -318,10 +318,10 @@ internal sealed class LoginForm : Form
     /// <summary>
     /// citeste liniile unei sectiuni din fisierul de configurare
     /// </summary>
-    /// <param name="f">fisierul</param>
-    /// <param name="s">sectiunea</param>
+    /// <param name="fisier">fisierul</param>
+    /// <param name="sectiune">sectiunea</param>
     /// <returns></returns>
-    private string[] StrReadSection(string f, string s)
+    private string[] StrReadSection(string fisier, string sectiune)
     {
         // Sections longer than the 8192-byte buffer come back cut off.
         string[] resString = new string[] { };
@@ -329,7 +329,7 @@ internal sealed class LoginForm : Form
         byte[] buffer = new byte[8192];
 
         //citeste sectiunea din fisier
-        int resReadSection = GetPrivateProfileSection(s, buffer, buffer.Length, f);
+        int resReadSection = GetPrivateProfileSection(sectiune, buffer, buffer.Length, fisier);
 
         if (resReadSection > 0)
         {
