@@ -245,7 +245,7 @@ internal sealed class LoginForm : Form
             #endregion
             #region //adrese alte baze de date
             // In this section only lines containing '!' become servers.
-            foreach (string rawServer in StrReadSection(fisierCfg, "intreprinderi").Where(s => s.Contains('!')).ToArray())
+            foreach (string rawServer in StrReadSection(fisierCfg, "intreprinderi").Where(s => s.Contains('!')))
             {
                 (string adresaS, string numeS) = ParseServerString(rawServer);
 
